@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
 using System.Linq;
-using Prinerio.Storefront.Connector.Catalog;
 using Prinerio.Storefront.Connector.Common;
 using Prinerio.Storefront.Connector.Settings;
 using Microsoft.Dynamics.Commerce.Runtime.DataModel;

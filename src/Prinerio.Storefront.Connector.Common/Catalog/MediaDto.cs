@@ -1,0 +1,9 @@
+namespace Prinerio.Storefront.Connector.Common.Catalog
+{
+    public class MediaDto
+    {
+        public string AltText { get; set; }
+
+        public string Url { get; set; }
+    }
+}

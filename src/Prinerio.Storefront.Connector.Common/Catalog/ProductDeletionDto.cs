@@ -1,0 +1,11 @@
+namespace Prinerio.Storefront.Connector.Common.Catalog
+{
+    public class ProductDeletionDto
+    {
+        public string RecordId { get; set; }
+
+        public string CatalogId { get; set; }
+
+        public string LanguageId { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Prinerio.Storefront.Connector.Diagnostics
+{
+    public interface IRuntimeProfilingItem
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Prinerio.Storefront.Connector.Common
+{
+    public interface IConnectionFactory
+    {
+    }
+}

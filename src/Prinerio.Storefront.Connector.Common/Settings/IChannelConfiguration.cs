@@ -1,0 +1,7 @@
+namespace Prinerio.Storefront.Connector.Settings
+{
+    public interface IChannelConfiguration
+    {
+        string StoreId { get; }
+    }
+}
