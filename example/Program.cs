@@ -41,8 +41,9 @@ namespace Prinerio.Storefront.Connector.Example
                                             .ToList();
             foreach (var listing in listings)
             {
-                Console.WriteLine($"MarkListingsAsInProgress, then MarkListingsAsSuccess: product {listing.ProductId}, catalog {listing.CatalogId}, {listing.Locale}");
+                Console.WriteLine($"MarkListingsAsInProgress: product {listing.ProductId}, catalog {listing.CatalogId}, {listing.Locale}");
                 listingRepository.MarkListingsAsInProgress(listing.Serialized);
+                Console.WriteLine($"MarkListingsAsSuccess: product {listing.ProductId}, catalog {listing.CatalogId}, {listing.Locale}");
                 listingRepository.MarkListingsAsSuccess(listing.Serialized);
             }
 
