@@ -8,6 +8,7 @@ using Prinerio.Storefront.Connector.Common;
 using Prinerio.Storefront.Connector.Common.Catalog;
 using Prinerio.Storefront.Connector.Common.Staging;
 using Prinerio.Storefront.Connector.Example;
+using Prinerio.Storefront.Connector.Settings;
 using StructureMap;
 using Xunit;
 
@@ -187,7 +188,7 @@ namespace Prinerio.Storefront.Connector.AX2012CU10.Tests
         private void Execute<TStep>(Container container = null) where TStep : IImportStep
         {
             container = container ?? _container;
-            var context = new ImportContext { StoreId = container.GetInstance<Settings.IChannelConfiguration>().StoreId, Group = "test", CurrentSet = 1, Language = "en-US" };
+            var context = new ImportContext { StoreId = container.GetInstance<IChannelConfiguration>().StoreId, Group = "test", CurrentSet = 1, Language = "en-US" };
             container.GetInstance<TStep>().Execute(context, null);
         }
 
