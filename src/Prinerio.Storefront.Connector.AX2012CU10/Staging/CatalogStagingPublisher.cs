@@ -131,19 +131,17 @@ namespace Prinerio.Storefront.Connector.AX2012CU10.Staging
 
         private ProductKitDto CreateProductKitDto(Product productKit, string catalogId)
         {
-            var productKitName = productKit.ProductName;
-
             return new ProductKitDto
             {
                 RecordId = productKit.RecordId.ToString(),
-                ProductKitName = productKitName,
+                ProductKitName = productKit.ProductName,
                 CategoryId = GetValidCategoryId(productKit),
                 Categories = productKit.CategoryIds.Select(x => x.ToString()).ToList(),
                 ProductKitGroups = GetKitLines(productKit),
                 Properties = CreatePropertyDtos(productKit.ProductProperties),
                 Relations = CreateRelationDtos(productKit),
                 ProductKitToVariationMap = productKit.ExtractVariantMap(),
-                CatalogId = catalogId.ToString()
+                CatalogId = catalogId
             };
         }
 
@@ -169,12 +167,10 @@ namespace Prinerio.Storefront.Connector.AX2012CU10.Staging
 
         private ProductDto CreateProductDto(Product product, string catalogId)
         {
-            var productName = product.ProductName;
-
             return new ProductDto
             {
                 RecordId = product.RecordId.ToString(),
-                ProductName = productName,
+                ProductName = product.ProductName,
                 CategoryId = GetValidCategoryId(product),
                 Categories = product.CategoryIds.Select(x => x.ToString()).ToList(),
                 Variations = product.GetVariants().Select(CreateVariationDto).ToArray(),

@@ -27,15 +27,13 @@ namespace Prinerio.Storefront.Connector.AX2012CU10.Staging
 
         public void Execute(ImportContext context, IRuntimeProfilingItem profilingItem)
         {
-            var storeId = context.StoreId;
-
-            if (!long.TryParse(storeId, out var storeLongId))
+            if (!long.TryParse(context.StoreId, out var storeId))
             {
                 throw new InvalidDataException("StoreId has to be a long. For AX2012 R3 CU10 it should be the online channel record id");
             }
 
-            var ecommercePublisher = new Publisher(_configuration, _publishingConfiguration, storeLongId);
-            var publisher = new CatalogStagingPublisher(_stagingRepository, _serializer, storeLongId, context.Group, context.CurrentSet, context);
+            var ecommercePublisher = new Publisher(_configuration, _publishingConfiguration, storeId);
+            var publisher = new CatalogStagingPublisher(_stagingRepository, _serializer, storeId, context.Group, context.CurrentSet, context);
             ecommercePublisher.PublishCatalog(publisher);
         }
     }

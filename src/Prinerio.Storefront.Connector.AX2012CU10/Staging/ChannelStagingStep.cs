@@ -1,7 +1,6 @@
 using System;
 using System.Configuration;
 using System.IO;
-using Prinerio.Storefront.Connector.AX2012CU10.Staging;
 using Prinerio.Storefront.Connector.Common;
 using Prinerio.Storefront.Connector.Common.Staging;
 using Prinerio.Storefront.Connector.Diagnostics;
