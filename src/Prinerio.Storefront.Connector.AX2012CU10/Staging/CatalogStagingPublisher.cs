@@ -97,9 +97,9 @@ namespace Prinerio.Storefront.Connector.AX2012CU10.Staging
                 .Where(k => k.locations != null)
                 .Select(k => new {DistinctProductVariantId = k.variation.DistinctProductVariantId.ToString(), Locations = k.locations.Items});
 
-            foreach (var locations in variantImages)
+            foreach (var variantImage in variantImages)
             {
-                StageMedia(locations.DistinctProductVariantId, locations.Locations, StagingType.VariantMedia);
+                StageMedia(variantImage.DistinctProductVariantId, variantImage.Locations, StagingType.VariantMedia);
             }
         }
 
